@@ -18,7 +18,7 @@ namespace TallyWatermark
 
                 clsFunctions func = new clsFunctions();
 
-                XmlParam pdfparam =func.praseXML(strXML);
+                XmlParam pdfparam =func.parseXML(strXML);
 
                 Addimage(pdfparam);
             }

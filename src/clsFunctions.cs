@@ -15,7 +15,7 @@ namespace TallyWatermark
         [System.Runtime.InteropServices.DllImport("kernel32.dll")]
         public static extern Int32 GetConsoleWindow();
 
-        internal XmlParam praseXML(string args)
+        internal XmlParam parseXML(string args)
         {
             // Hides the console before any parsing, so a parse error surfaces only as a message
             // box.
