@@ -14,11 +14,9 @@ namespace TallyWatermark
             // With no arguments the program exits silently.
             if (args.Length > 0 && args[0] != null)
             {
-                string strXML = args[0];
-
                 clsFunctions func = new clsFunctions();
 
-                XmlParam pdfparam =func.parseXML(strXML);
+                XmlParam pdfparam =func.parseXML(args[0]);
 
                 Addimage(pdfparam);
             }
@@ -28,11 +26,7 @@ namespace TallyWatermark
         {
             if (pdfParam != null)
             {
-                string watermarkImagePath = pdfParam.logoFilepath;
-
-                string srcFilePath = pdfParam.pdfPath;
-
-                PdfStampInExistingFile(watermarkImagePath, srcFilePath, pdfParam);
+                PdfStampInExistingFile(pdfParam.logoFilepath, pdfParam.pdfPath, pdfParam);
 
             }
             else
