@@ -15,7 +15,7 @@ namespace TallyWatermark
         [System.Runtime.InteropServices.DllImport("kernel32.dll")]
         public static extern Int32 GetConsoleWindow();
 
-        internal XmlParam parseXML(string args)
+        internal XmlParam parseXML(string xml)
         {
             // Hides the console before any parsing, so a parse error surfaces only as a message
             // box.
@@ -25,7 +25,7 @@ namespace TallyWatermark
                 XmlDocument doc = new XmlDocument();
                 // With no resolver, external DTDs and entities in the argument are never fetched.
                 doc.XmlResolver = null;
-                doc.LoadXml(args);
+                doc.LoadXml(xml);
 
                 XmlParam param = new XmlParam();
                 // Only the first DATA element is read; a missing element or child throws and is
